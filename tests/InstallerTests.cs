@@ -34,13 +34,8 @@ namespace Tests
                 File.WriteAllText(Isapi(hive) + "spdisco.aspx", Page);
             }
 
-            string source = Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/'));
-            while (!Directory.Exists(Path.Combine(source, "001_FileToWSS")))
-            {
-                source = Path.GetDirectoryName(source);
-            }
             Directory.CreateDirectory(Path.Combine(this.work, "target", "WebService"));
-            foreach (string file in Directory.GetFiles(Path.Combine(source, "001_FileToWSS", "WebService")))
+            foreach (string file in Directory.GetFiles(Path.Combine(Repository.Root, "001_FileToWSS", "WebService")))
             {
                 File.Copy(file, Path.Combine(this.work, "target", "WebService", Path.GetFileName(file)));
             }
