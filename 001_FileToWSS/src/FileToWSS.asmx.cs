@@ -15,14 +15,10 @@ using Microsoft.SharePoint.WebControls;
 using System.Resources;
 using System.Reflection;
 using System.IO;
-using Microsoft.SharePoint.Security;
-using Microsoft.SharePoint.BusinessData.Runtime;
 using Microsoft.SharePoint.BusinessData.SharedService;
-using Microsoft.SharePoint.BusinessData.Infrastructure;
 
 using Microsoft.Office.DocumentManagement.DocumentSets;
 using Microsoft.SharePoint.Taxonomy;
-using Microsoft.SharePoint.WebPartPages;
 using Microsoft.BusinessData.MetadataModel;
 using Microsoft.BusinessData.MetadataModel.Collections;
 using Microsoft.BusinessData.Runtime;

@@ -31,3 +31,18 @@ namespace Microsoft.SharePoint
         Scheduled
     }
 }
+
+namespace Microsoft.SharePoint
+{
+    public enum PAGETYPE
+    {
+        PAGE_DISPLAYFORM = 4,
+        PAGE_EDITFORM = 6
+    }
+
+    public enum SPFileSystemObjectType
+    {
+        File = 0,
+        Folder = 1
+    }
+}

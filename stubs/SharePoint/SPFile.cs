@@ -20,6 +20,27 @@ namespace Microsoft.SharePoint
 
         public string ServerRelativeUrl { get; }
 
+        /// <summary>
+        /// The folder's web-relative URL.
+        /// </summary>
+        public string Url
+        {
+            get { return this.ServerRelativeUrl.Substring(this.web.ServerRelativeUrl.TrimEnd('/').Length).TrimStart('/'); }
+        }
+
+        /// <summary>
+        /// The folder's item; null for a list's root folder and for a folder that does not exist.
+        /// </summary>
+        public SPListItem Item
+        {
+            get { return this.List?.Items.FirstOrDefault(i => i.Element.Get("Type") == "Folder" && i.Url == this.ServerRelativeUrl); }
+        }
+
+        public SPDocumentLibrary DocumentLibrary
+        {
+            get { return this.List as SPDocumentLibrary; }
+        }
+
         internal SPList List
         {
             get

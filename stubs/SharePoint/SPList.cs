@@ -43,9 +43,37 @@ namespace Microsoft.SharePoint
             get { return new SPFolder(this.Web, this.RootUrl); }
         }
 
+        internal bool IsLibrary
+        {
+            get { return this is SPDocumentLibrary; }
+        }
+
+        public SPFormCollection Forms
+        {
+            get { return new SPFormCollection(this); }
+        }
+
+        /// <summary>
+        /// The default view's server-relative URL, as SharePoint forms it for lists and libraries.
+        /// </summary>
+        public string DefaultViewUrl
+        {
+            get { return this.RootUrl + (this.IsLibrary ? "/Forms/AllItems.aspx" : "/AllItems.aspx"); }
+        }
+
         internal string RootUrl
         {
             get { return this.Web.ServerRelativeUrl.TrimEnd('/') + "/" + this.Element.Get("Url"); }
+        }
+
+        public SPListItem GetItemById(int id)
+        {
+            SPListItem item = this.Items.FirstOrDefault(i => i.ID == id);
+            if (item == null)
+            {
+                throw new ArgumentException("Item does not exist. It may have been deleted by another user.");
+            }
+            return item;
         }
 
         /// <summary>
@@ -104,6 +132,24 @@ namespace Microsoft.SharePoint
         }
 
         /// <summary>
+        /// A new item in the list's root folder.
+        /// </summary>
+        public SPListItem Add()
+        {
+            return new SPListItem(this.list, null, SPFileSystemObjectType.File, null);
+        }
+
+        public SPListItem Add(string folderUrl, SPFileSystemObjectType underlyingObjectType)
+        {
+            return new SPListItem(this.list, folderUrl, underlyingObjectType, null);
+        }
+
+        public SPListItem Add(string folderUrl, SPFileSystemObjectType underlyingObjectType, string leafName)
+        {
+            return new SPListItem(this.list, folderUrl, underlyingObjectType, leafName);
+        }
+
+        /// <summary>
         /// Removes the item and its file; an unknown id throws.
         /// </summary>
         public void DeleteItemById(int id)
@@ -132,12 +178,16 @@ namespace Microsoft.SharePoint
     }
 
     /// <summary>
-    /// A list item, with its file where it has one.
+    /// A list item, with its file where it has one. A new item has no element until SystemUpdate
+    /// gives it its id; values and attachments set on an item are kept until then.
     /// </summary>
     public class SPListItem
     {
         internal readonly SPList List;
         internal XElement Element;
+        private readonly Dictionary<string, string> changes = new Dictionary<string, string>();
+        private readonly Dictionary<string, byte[]> newAttachments = new Dictionary<string, byte[]>();
+        private readonly XElement newElement;
 
         internal SPListItem(SPList list, XElement element)
         {
@@ -145,14 +195,80 @@ namespace Microsoft.SharePoint
             this.Element = element;
         }
 
+        internal SPListItem(SPList list, string folderUrl, SPFileSystemObjectType type, string leafName)
+        {
+            this.List = list;
+            this.newElement = new XElement("Item", new XAttribute("Folder", string.IsNullOrEmpty(folderUrl) ? list.RootUrl : list.Web.ToServerRelative(folderUrl)));
+            if (type == SPFileSystemObjectType.Folder)
+            {
+                this.newElement.SetAttributeValue("Type", "Folder");
+                this.newElement.SetAttributeValue("Name", leafName);
+            }
+        }
+
         public int ID
         {
-            get { return (int?)this.Element.Attribute("ID") ?? 0; }
+            get { return (int?)this.Element?.Attribute("ID") ?? 0; }
         }
 
         internal string Name
         {
-            get { return this.Element.Get("Name"); }
+            get { return (this.Element ?? this.newElement).Get("Name"); }
+        }
+
+        internal string Url
+        {
+            get { return this.Element.Get("Folder") + "/" + this.Name; }
+        }
+
+        public string Title
+        {
+            get { return this.Value("Title") ?? this.Name ?? ""; }
+        }
+
+        public SPWeb Web
+        {
+            get { return this.List.Web; }
+        }
+
+        public SPList ParentList
+        {
+            get { return this.List; }
+        }
+
+        public SPListItemCollection ListItems
+        {
+            get { return this.List.Items; }
+        }
+
+        public SPFieldCollection Fields
+        {
+            get { return new SPFieldCollection(this.List); }
+        }
+
+        public SPAttachmentCollection Attachments
+        {
+            get { return new SPAttachmentCollection(this); }
+        }
+
+        internal XElement Content
+        {
+            get { return this.Element ?? this.newElement; }
+        }
+
+        /// <summary>
+        /// A field's value, by internal name or title; an unknown field throws.
+        /// </summary>
+        public object this[string fieldName]
+        {
+            get { return this.Value(this.Fields[fieldName].InternalName); }
+            set { this.changes[this.Fields[fieldName].InternalName] = value?.ToString(); }
+        }
+
+        public object this[Guid fieldId]
+        {
+            get { return this.Value(this.Fields[fieldId].InternalName); }
+            set { this.changes[this.Fields[fieldId].InternalName] = value?.ToString(); }
         }
 
         public SPFile File
@@ -180,6 +296,76 @@ namespace Microsoft.SharePoint
         {
             get { return new SPModerationInformation(this); }
         }
+
+        private string Value(string internalName)
+        {
+            string value;
+            if (this.changes.TryGetValue(internalName, out value))
+            {
+                return value;
+            }
+            return (string)this.Content.Elements("Value").FirstOrDefault(v => v.Get("Field") == internalName);
+        }
+
+        internal bool HasAttachment(string name)
+        {
+            return this.newAttachments.ContainsKey(name) || this.Content.Elements("Attachment").Any(a => a.Get("Name") == name);
+        }
+
+        internal void AddAttachment(string name, byte[] data)
+        {
+            this.newAttachments.Add(name, data);
+        }
+
+        /// <summary>
+        /// Commits the item's values and attachments; a new item gets its id here.
+        /// </summary>
+        public void SystemUpdate(bool incrementListItemVersion)
+        {
+            lock (ContentDatabase.Sync)
+            {
+                if (this.Element == null)
+                {
+                    this.newElement.SetAttributeValue("ID", this.List.NextId());
+                    this.List.Element.Add(this.newElement);
+                    this.Element = this.List.Element.Elements("Item").Last();
+                }
+                foreach (KeyValuePair<string, string> change in this.changes)
+                {
+                    this.Element.Elements("Value").Where(v => v.Get("Field") == change.Key).Remove();
+                    this.Element.Add(new XElement("Value", new XAttribute("Field", change.Key), change.Value));
+                }
+                foreach (KeyValuePair<string, byte[]> attachment in this.newAttachments)
+                {
+                    this.Element.Add(new XElement("Attachment", new XAttribute("Name", attachment.Key), Convert.ToBase64String(attachment.Value)));
+                }
+                this.changes.Clear();
+                this.newAttachments.Clear();
+                ContentDatabase.Save();
+            }
+        }
+    }
+
+    /// <summary>
+    /// An item's attachments; a name the item already has is refused.
+    /// </summary>
+    public class SPAttachmentCollection
+    {
+        private readonly SPListItem item;
+
+        internal SPAttachmentCollection(SPListItem item)
+        {
+            this.item = item;
+        }
+
+        public void Add(string leafName, byte[] data)
+        {
+            if (this.item.HasAttachment(leafName))
+            {
+                throw new SPException("A file with the name " + leafName + " already exists.");
+            }
+            this.item.AddAttachment(leafName, data);
+        }
     }
 
     /// <summary>
@@ -206,6 +392,41 @@ namespace Microsoft.SharePoint
                 }
             }
         }
+    }
+
+    /// <summary>
+    /// A list's display and edit forms, at the URLs SharePoint gives them.
+    /// </summary>
+    public class SPFormCollection
+    {
+        private readonly SPList list;
+
+        internal SPFormCollection(SPList list)
+        {
+            this.list = list;
+        }
+
+        public SPForm this[PAGETYPE type]
+        {
+            get
+            {
+                string page = type == PAGETYPE.PAGE_EDITFORM ? "EditForm.aspx" : "DispForm.aspx";
+                return new SPForm(this.list.Element.Get("Url") + (this.list.IsLibrary ? "/Forms/" : "/") + page);
+            }
+        }
+    }
+
+    /// <summary>
+    /// A list form, with its web-relative URL.
+    /// </summary>
+    public class SPForm
+    {
+        internal SPForm(string url)
+        {
+            this.Url = url;
+        }
+
+        public string Url { get; }
     }
 
     /// <summary>

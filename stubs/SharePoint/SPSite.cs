@@ -104,8 +104,86 @@ namespace Microsoft.SharePoint
             get { return this.Element.Get("Url"); }
         }
 
+        public SPListCollection Lists
+        {
+            get { return new SPListCollection(this); }
+        }
+
+        public SPFolder GetFolder(string strUrl)
+        {
+            return new SPFolder(this, this.ToServerRelative(strUrl));
+        }
+
+        /// <summary>
+        /// The list that holds the URL, such as its root folder, a folder or a form of it; an
+        /// unknown list throws.
+        /// </summary>
+        public SPList GetList(string strUrl)
+        {
+            SPList list = this.GetFolder(strUrl).List;
+            if (list == null)
+            {
+                throw new FileNotFoundException("The list " + strUrl + " does not exist.");
+            }
+            return list;
+        }
+
+        /// <summary>
+        /// The file at the URL; it does not exist when no library holds it.
+        /// </summary>
+        public SPFile GetFile(string strUrl)
+        {
+            string url = this.ToServerRelative(strUrl);
+            SPList list = this.GetFolder(url).List;
+            SPListItem item = list?.Items.FirstOrDefault(i => i.Element.Get("Type") == "File" && i.Url == url);
+            return new SPFile(this, url, item);
+        }
+
+        /// <summary>
+        /// Turns an absolute, server-relative or web-relative URL into a server-relative one.
+        /// </summary>
+        internal string ToServerRelative(string url)
+        {
+            url = Uri.UnescapeDataString(url ?? "").TrimEnd('/');
+            if (url.StartsWith(this.Site.Url, StringComparison.OrdinalIgnoreCase))
+            {
+                url = url.Substring(this.Site.Url.Length);
+            }
+            if (!url.StartsWith("/"))
+            {
+                url = this.ServerRelativeUrl.TrimEnd('/') + "/" + url;
+            }
+            return url.TrimEnd('/');
+        }
+
         public void Dispose()
         {
+        }
+    }
+
+    /// <summary>
+    /// A web's lists, found by id.
+    /// </summary>
+    public class SPListCollection
+    {
+        private readonly SPWeb web;
+
+        internal SPListCollection(SPWeb web)
+        {
+            this.web = web;
+        }
+
+        public SPList this[Guid id]
+        {
+            get
+            {
+                XElement list = this.web.Element.Elements("List").FirstOrDefault(l => new Guid(l.Get("Id")) == id);
+                if (list == null)
+                {
+                    throw new SPException("List does not exist.");
+                }
+                return SPList.Open(this.web, list);
+            }
         }
     }
 
