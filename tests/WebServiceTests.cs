@@ -12,7 +12,7 @@ namespace Tests
     /// Calls the web service's list and document methods as the host does, on a request for its
     /// _vti_bin URL, over a copy of the stand-in's sample content.
     /// </summary>
-    public sealed class WebServiceTests : IDisposable
+    public sealed partial class WebServiceTests : IDisposable
     {
         private const string Documents = "6d0f2f49-3f2c-4a8e-9a1b-2b9d0c6e1a10";
         private const string Correspondence = "6d0f2f49-3f2c-4a8e-9a1b-2b9d0c6e1a30";
