@@ -83,7 +83,10 @@ namespace Tests
             Assert.Equal(0, this.Run("install"));
             Assert.Equal(0, this.Run("install"));
 
-            Assert.True(File.Exists(Isapi("16") + "FileToWSS.asmx"));
+            foreach (string file in new[] { "FileToWSS.asmx", "FileToWSSdisco.aspx", "FileToWSSwsdl.aspx" })
+            {
+                Assert.Equal(File.ReadAllText(this.work + "/target/WebService/" + file), File.ReadAllText(Isapi("16") + file));
+            }
             Assert.False(File.Exists(Isapi("15") + "FileToWSS.asmx"));
             Assert.Equal(Page, File.ReadAllText(Isapi("16") + "spdisco_backup.aspx"));
             string patched = File.ReadAllText(Isapi("16") + "spdisco.aspx");

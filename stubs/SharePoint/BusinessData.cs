@@ -164,7 +164,7 @@ namespace Microsoft.SharePoint.BusinessData.SharedService
                     return instance;
                 }
             }
-            throw new ObjectNotFoundException("No external item has the identity " + string.Join(", ", wanted) + ".");
+            throw new ArgumentException("No external item has the identity " + string.Join(", ", wanted) + ".");
         }
 
         internal IEnumerable<XElement> Fields
@@ -195,6 +195,7 @@ namespace Microsoft.SharePoint.BusinessData.SharedService
     internal class Method : IMethod, IMethodInstance
     {
         private readonly string name;
+        private readonly ITypeDescriptor returnTypeDescriptor;
 
         public Method(string name, MethodInstanceType type, ITypeDescriptor returnTypeDescriptor)
         {
@@ -202,8 +203,6 @@ namespace Microsoft.SharePoint.BusinessData.SharedService
             this.MethodInstanceType = type;
             this.returnTypeDescriptor = returnTypeDescriptor;
         }
-
-        private readonly ITypeDescriptor returnTypeDescriptor;
 
         public MethodInstanceType MethodInstanceType { get; }
 

@@ -44,7 +44,6 @@ namespace Microsoft.BusinessData.MetadataModel
 
     public interface ILobSystemInstance
     {
-        string Name { get; }
     }
 
     public interface IMethod
@@ -209,16 +208,6 @@ namespace Microsoft.BusinessData.Runtime
     public class ExceededLimitException : Exception
     {
         public ExceededLimitException(string message) : base(message)
-        {
-        }
-    }
-
-    /// <summary>
-    /// Raised when no external item has the identity asked for.
-    /// </summary>
-    public class ObjectNotFoundException : Exception
-    {
-        public ObjectNotFoundException(string message) : base(message)
         {
         }
     }

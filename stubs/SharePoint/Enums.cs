@@ -18,17 +18,14 @@ namespace Microsoft.SharePoint
     public enum SPCheckinType
     {
         MinorCheckIn,
-        MajorCheckIn,
-        OverwriteCheckIn
+        MajorCheckIn
     }
 
     public enum SPModerationStatusType
     {
         Approved,
-        Denied,
         Pending,
-        Draft,
-        Scheduled
+        Draft
     }
 }
 

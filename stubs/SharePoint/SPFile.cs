@@ -75,7 +75,6 @@ namespace Microsoft.SharePoint
         public enum SPCheckOutType
         {
             Online,
-            Offline,
             None
         }
 

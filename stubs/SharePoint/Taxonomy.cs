@@ -10,8 +10,7 @@ namespace Microsoft.SharePoint.Taxonomy
 {
     public enum StringMatchOption
     {
-        StartsWith,
-        ExactMatch
+        StartsWith
     }
 
     /// <summary>
@@ -102,7 +101,7 @@ namespace Microsoft.SharePoint.Taxonomy
         /// </summary>
         public TermCollection GetTerms(string termLabel, int lcid, bool defaultLabelOnly, StringMatchOption stringMatchOption, int resultCollectionSize, bool trimUnavailable)
         {
-            return TermCollection.Matching(this.element, termLabel, stringMatchOption, resultCollectionSize);
+            return TermCollection.Matching(this.element, termLabel, resultCollectionSize);
         }
     }
 
@@ -147,7 +146,7 @@ namespace Microsoft.SharePoint.Taxonomy
         /// </summary>
         public TermCollection GetTerms(string termLabel, int lcid, bool defaultLabelOnly, StringMatchOption stringMatchOption, int resultCollectionSize, bool trimUnavailable)
         {
-            return TermCollection.Matching(this.element, termLabel, stringMatchOption, resultCollectionSize);
+            return TermCollection.Matching(this.element, termLabel, resultCollectionSize);
         }
     }
 
@@ -163,12 +162,10 @@ namespace Microsoft.SharePoint.Taxonomy
             this.terms = terms.ToList();
         }
 
-        internal static TermCollection Matching(XElement under, string label, StringMatchOption option, int size)
+        internal static TermCollection Matching(XElement under, string label, int size)
         {
             return new TermCollection(under.Descendants("Term")
-                .Where(t => option == StringMatchOption.StartsWith
-                    ? t.Get("Name").StartsWith(label, StringComparison.OrdinalIgnoreCase)
-                    : t.Get("Name").Equals(label, StringComparison.OrdinalIgnoreCase))
+                .Where(t => t.Get("Name").StartsWith(label, StringComparison.OrdinalIgnoreCase))
                 .Take(size)
                 .Select(t => new Term(t)));
         }
