@@ -328,7 +328,7 @@ namespace Microsoft.SharePoint
                 {
                     this.newElement.SetAttributeValue("ID", this.List.NextId());
                     this.List.Element.Add(this.newElement);
-                    this.Element = this.List.Element.Elements("Item").Last();
+                    this.Element = this.newElement;
                 }
                 foreach (KeyValuePair<string, string> change in this.changes)
                 {
