@@ -72,7 +72,7 @@ namespace Tests
 
         private int Run(string action, string resetButton = "0")
         {
-            return CustomActions.InstallerHost.Program.Main(new[] { action, "/TARGETDIR=" + this.work + "/target/\\", "/IISRESETBUTTON=" + resetButton, "/SHAREPOINTSERVERVERSION=16" });
+            return CustomActions.InstallerHost.Program.Main(new[] { action, "/TARGETDIR=" + this.work + "\\target\\", "/IISRESETBUTTON=" + resetButton, "/SHAREPOINTSERVERVERSION=16" });
         }
 
         [Fact]
@@ -148,6 +148,12 @@ namespace Tests
             new InstallFunctions().ModifyFiles(Isapi("16"), "spdisco", ".aspx", this.work);
 
             Assert.Equal("<discovery>\n  </discovery>\n<a/><b/></discovery>\n", File.ReadAllText(Isapi("16") + "spdisco.aspx").Replace("\r\n", "\n"));
+
+            // Without replacement.txt the page stays as it is; the error's message box has no display here.
+            File.Delete(Isapi("16") + "spdisco_backup.aspx");
+            File.Delete(Path.Combine(this.work, "replacement.txt"));
+            Record.Exception(() => new InstallFunctions().ModifyFiles(Isapi("16"), "spdisco", ".aspx", this.work));
+            Assert.Contains("<a/><b/></discovery>", File.ReadAllText(Isapi("16") + "spdisco.aspx"));
         }
     }
 }

@@ -81,12 +81,13 @@ namespace CustomActions
                         }
                          
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     { 
-                        // Error in copying files
+                        // A failed copy fails the install, so the web service files are never
+                        // missing after a reported success.
+                        throw new InstallException("Error in copying files", ex);
                     }
-                    // Only the first drive that has the ISAPI folder is used, even if the copy
-                    // failed.
+                    // Only the first drive that has the ISAPI folder is used.
                     break;
                 }
             }
@@ -94,9 +95,9 @@ namespace CustomActions
             if (resetIISButtonVal == "1")
             {
                 String filePathOfBat = Context.Parameters["TARGETDIR"];
-                // Cuts TARGETDIR at its last backslash. For "C:\App\Setup\" this gives
-                // "C:\App\Setup" before the batch name is added.
-                filePathOfBat = filePathOfBat.Substring(0, filePathOfBat.LastIndexOf("\\"));
+                // Cuts TARGETDIR after its last backslash. For "C:\App\Setup\" this gives
+                // "C:\App\Setup\" before the batch name is added.
+                filePathOfBat = filePathOfBat.Substring(0, filePathOfBat.LastIndexOf("\\") + 1);
                 filePathOfBat += @"ResetIIS.bat";
                 runCmdSyncAndGetResults(filePathOfBat);
             }
@@ -118,8 +119,9 @@ namespace CustomActions
             {
                 oProcess.WaitForExit(1000);
                 if (oProcess.HasExited)
-                    return;
+                    break;
             }
+            oProcess.Dispose();
         }
 
         /// <summary>
@@ -182,17 +184,20 @@ namespace CustomActions
         /// </summary>
         public void ModifyFiles(String spsPath, String filename, string ext, String repPath)
         {
+            StreamReader textReader = null, textReaderRep = null;
+            StreamWriter w1 = null;
             try
             {
+                // replacement.txt is opened before anything is changed, so a missing one leaves
+                // spdisco.aspx as it is.
+                textReaderRep = System.IO.File.OpenText(repPath + "\\replacement.txt");
                 // File.Copy without overwrite throws if a backup already exists. The original is
                 // then left unchanged and the error is shown.
                 System.IO.File.Copy(spsPath + filename + ext, spsPath + filename + "_backup" + ext);
                 System.IO.File.Delete(spsPath + filename + ext);
 
-                StreamReader textReader, textReaderRep;
-                StreamWriter w1 = System.IO.File.CreateText(spsPath + filename + ext);
+                w1 = System.IO.File.CreateText(spsPath + filename + ext);
 
-                textReaderRep = System.IO.File.OpenText(repPath + "\\replacement.txt");
                 String lineRep = textReaderRep.ReadLine();
                 String replacementString = String.Empty;
 
@@ -225,6 +230,13 @@ namespace CustomActions
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Source + " - " + ex.Message + " - Could not modify the spdisco.aspx file. Contact web service vendor!");
+            }
+            finally
+            {
+                // Closes what an error left open, so spdisco.aspx is not kept locked.
+                textReader?.Close();
+                textReaderRep?.Close();
+                w1?.Close();
             }
         }
         

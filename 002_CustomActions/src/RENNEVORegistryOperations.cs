@@ -43,6 +43,12 @@ namespace CustomActions
             ref int lpcbData
         );
 
+        /// <summary>
+        /// Releases a key handle that RegOpenKeyEx opened.
+        /// </summary>
+        [DllImport("advapi32.dll")]
+        public static extern int RegCloseKey(nuint hKey);
+
         //
         //Function to convert our string
         //representation of the registry keys to the ones
@@ -100,7 +106,10 @@ namespace CustomActions
                 OSTYPE = KEY_WOW64_64KEY;
 
             if (RegOpenKeyEx(RetRegHive(Key[0]), SubKey, 0, KEY_READ+OSTYPE, out hkResult)==0)
+            {
+                RegCloseKey(hkResult);
                 return true;
+            }
             else
                 return false;
         }
@@ -127,6 +136,7 @@ namespace CustomActions
                 int sbCapacity = sb.Capacity;
                 uint lpType;
                 RegQueryValueEx_DllImport(hkResult, strData, 0, out lpType, sb, ref sbCapacity);
+                RegCloseKey(hkResult);
                 return sb.ToString();
             }
             return null;

@@ -1,5 +1,5 @@
 /*
- * Stand-in for the Windows registry: the two advapi32.dll calls that
+ * Stand-in for the Windows registry: the three advapi32.dll calls that
  * RENNEVORegistryOperations declares, for Mono to load as libadvapi32.so.
  * The registry is a folder named by REGISTRY_ROOT: a key is a sub-folder path
  * under its hive's folder (HKEY_LOCAL_MACHINE, ...), a value a file holding its
@@ -79,5 +79,14 @@ int RegQueryValueEx(uintptr_t key, const char *value_name, int reserved, uint32_
     }
     memcpy(data, text, needed);
     *data_size = needed;
+    return ERROR_SUCCESS;
+}
+
+int RegCloseKey(uintptr_t key)
+{
+    if (key < 0x80000000u || key > 0x80000006u)
+    {
+        free((char *)key);
+    }
     return ERROR_SUCCESS;
 }
