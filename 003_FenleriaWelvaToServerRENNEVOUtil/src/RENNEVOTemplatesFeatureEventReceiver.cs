@@ -77,8 +77,8 @@ namespace Fenleria.WelvaTo.Server.RENNEVOUtilities
                  }
                  finally
                  {
-                     // The site is disposed even when an upload throws.
-                     site.Dispose();
+                     // The site is the feature framework's, which disposes it, so it stays open
+                     // here for the receivers and the host that come after.
                  }
              }
          }
@@ -112,7 +112,7 @@ namespace Fenleria.WelvaTo.Server.RENNEVOUtilities
                  }
                  finally
                  {
-                     site.Dispose();
+                     // The site is the feature framework's, which disposes it.
                  }
 
              }
@@ -164,8 +164,8 @@ namespace Fenleria.WelvaTo.Server.RENNEVOUtilities
                         ids[i] = TemplateItem[i].ID;
                     }
                     
-                    // A failure in delete, read, add or approval skips only this file; the loop
-                    // goes on with the next template and nothing is reported.
+                    // A failure in delete, read or add stops the activation and is reported, so
+                    // the feature is never active with a template missing.
                     try
                     {
                          // Delete item from gallery
@@ -187,9 +187,9 @@ namespace Fenleria.WelvaTo.Server.RENNEVOUtilities
                         // states.
                         this.CheckInAndApproveListItem(spTemplateFile.Item);
                     }
-                    catch (Exception)
+                    catch (Exception ex)
                     {
-
+                        throw new SPException("The template " + templateFileInfo.Name + " could not be put in the gallery.", ex);
                     }
                 }
             }

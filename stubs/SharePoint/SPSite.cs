@@ -195,5 +195,9 @@ namespace Microsoft.SharePoint
         public SPException(string message) : base(message)
         {
         }
+
+        public SPException(string message, Exception innerException) : base(message, innerException)
+        {
+        }
     }
 }
