@@ -25,9 +25,9 @@ namespace Tests
             return error != null ? new[] { error.Value } : result.SelectNodes("//BDCData/Name").Cast<XmlNode>().Select(n => n.InnerText).ToArray();
         }
 
-        private string Resolve(string text)
+        private string Resolve(string text, string field = "Name")
         {
-            XmlElement match = (XmlElement)this.service.GetResolvedBCSRecord(Parameters("<entityName>Customer</entityName><bdcFieldName>Name</bdcFieldName><searchString>" + text + "</searchString>")).SelectSingleNode("//matchedResult");
+            XmlElement match = (XmlElement)this.service.GetResolvedBCSRecord(Parameters("<entityName>Customer</entityName><bdcFieldName>" + field + "</bdcFieldName><searchString>" + text + "</searchString>")).SelectSingleNode("//matchedResult");
             return match.GetAttribute("count") + " " + match.GetAttribute("displayValue");
         }
 
@@ -62,6 +62,8 @@ namespace Tests
             Assert.Equal("many ", this.Resolve("Paris"));
             Assert.Equal("one Contoso Bank", this.Resolve("Bank"));
             Assert.Equal("zero ", this.Resolve("zzz"));
+            // An identifier match without the display field goes on to the filters.
+            Assert.Equal("zero ", this.Resolve("3", "Fax"));
         }
 
         [Fact]

@@ -83,9 +83,10 @@ namespace FileToWSS
             XmlNode results = null;
             try
             {
-                using (SPSite site = SPControl.GetContextSite(this.Context))
+                // The request's site and web are SharePoint's, which disposes them.
+                SPSite site = SPControl.GetContextSite(this.Context);
                 {
-                    using (SPWeb web = SPControl.GetContextWeb(this.Context))
+                    SPWeb web = SPControl.GetContextWeb(this.Context);
                     {
                         SPFolder folder = web.GetFolder(listUrl);
                         // When the list is missing it still returns a folder, but has a null item property
@@ -233,9 +234,10 @@ namespace FileToWSS
             try
             {
 
-                using (SPSite site = SPControl.GetContextSite(this.Context))
+                // The request's site and web are SharePoint's, which disposes them.
+                SPSite site = SPControl.GetContextSite(this.Context);
                 {
-                    using (SPWeb web = SPControl.GetContextWeb(this.Context))
+                    SPWeb web = SPControl.GetContextWeb(this.Context);
                     {
                         SPFolder folder = web.GetFolder(pathFolder);
 
@@ -312,7 +314,7 @@ namespace FileToWSS
 
                         // The Source parameter sends the user back to the upload folder after
                         // editing.
-                        string sourceTemp = item.Web.Url + item.ParentList.DefaultViewUrl + "?rootfolder=" + folder.Url;
+                        string sourceTemp = new Uri(item.Web.Url).GetLeftPart(UriPartial.Authority) + item.ParentList.DefaultViewUrl + "?rootfolder=" + folder.Url;
                         string sourceEncoded = SPEncode.UrlEncode(sourceTemp);
                         string sourceString = "&Source=" + sourceEncoded;
 
@@ -404,7 +406,8 @@ namespace FileToWSS
                 using (SPSite site = new SPSite(Microsoft.SharePoint.SPContext.Current.Site.Url))
                 {
 
-                    using (SPWeb web = SPControl.GetContextWeb(this.Context))
+                    // The request's web is SharePoint's, which disposes it.
+                    SPWeb web = SPControl.GetContextWeb(this.Context);
                     {
                         SPList myList = web.GetList(listUrl);
 
@@ -526,7 +529,9 @@ namespace FileToWSS
                         if (tempList == null)
                         {
                             // e.g. if called from File Plan
-                            using (SPWeb contextWeb = SPControl.GetContextWeb(this.Context))
+                            // The request's web is SharePoint's, which disposes it, so its list
+                            // stays usable below.
+                            SPWeb contextWeb = SPControl.GetContextWeb(this.Context);
                             {
                                 tempList = contextWeb.Lists[listID_AsGuid];
                             }
@@ -886,10 +891,11 @@ namespace FileToWSS
                                 {
                                     if (td.ContainsLocalizedDisplayName())
                                     {
-                                        //We need to localize the names of the columns that match with the properties
+                                        //We need to localize the names of the columns that match with the properties.
+                                        //They go into the captions, so the columns are still found by property name below.
                                         if (custTable.Columns.Contains(td.Name))
                                         {
-                                            custTable.Columns[td.Name].ColumnName = td.GetLocalizedDisplayName();
+                                            custTable.Columns[td.Name].Caption = td.GetLocalizedDisplayName();
                                         }
                                     }
                                 }
@@ -1435,11 +1441,12 @@ namespace FileToWSS
                             // throws exception if item not found
                             foundInstance = entity.FindSpecific(bdcId, entity.GetLobSystem().GetLobSystemInstances()[0].Value);
 
-                            foundMatch = true;
                             // The display value is read from the field named by bdcFieldName. If
                             // that field is missing or null, the exception is swallowed by the
-                            // catch below and the filter-based search runs instead.
+                            // catch below before a match is noted, and the filter-based search
+                            // runs instead.
                             this.AddMatchedResultBCSRecordToXmlDocument(xmlDoc, packageNode, foundInstance[bdcFieldNameNode.InnerText].ToString (), EntityInstanceIdEncoder.EncodeEntityInstanceId(requiredIdentityObject), "one", string.Empty);
+                            foundMatch = true;
                         }
                         catch(Exception)
                         {
@@ -1742,9 +1749,10 @@ namespace FileToWSS
         {
             try
             {
-                using (SPSite site = SPControl.GetContextSite(this.Context))
+                // The request's site and web are SharePoint's, which disposes them.
+                SPSite site = SPControl.GetContextSite(this.Context);
                 {
-                    using (SPWeb web = SPControl.GetContextWeb(this.Context))
+                    SPWeb web = SPControl.GetContextWeb(this.Context);
                     {
                     TermCollection terms = null;
 
