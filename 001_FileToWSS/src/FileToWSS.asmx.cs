@@ -269,7 +269,7 @@ namespace FileToWSS
                             // In a library that requires checkout, an existing file must be
                             // checked out before it can be overwritten.
                             if (folder.DocumentLibrary != null &&
-                                ((SPList)folder.DocumentLibrary).ForceCheckout &&
+                                folder.DocumentLibrary.ForceCheckout &&
                                 existingFile.CheckOutType == SPFile.SPCheckOutType.None)
                             {
                                 existingFile.CheckOut();
@@ -1230,7 +1230,7 @@ namespace FileToWSS
                                 // Identifier values are converted to strings before encoding, so
                                 // the BDCIdentifier column always holds the text form.
                                 // SetBCSColumn later converts them back to the identifier types.
-                                IList<object> temp = (object[])eachItem.GetIdentity().GetIdentifierValues();
+                                IList<object> temp = eachItem.GetIdentity().GetIdentifierValues();
                                 object[] tempArray = new object[identifierFieldNames.Length];
                                 // tempArray is sized from the entity's identifier count. If an
                                 // identity returned more values than that, the write would throw
@@ -1483,7 +1483,7 @@ namespace FileToWSS
                                     {
                                         foundMatch = true;
                                         string displayValue = foundInstance[bdcFieldNameNode.InnerText].ToString();
-                                        string bdcIdentifier = EntityInstanceIdEncoder.EncodeEntityInstanceId((object[])foundInstance.GetIdentity().GetIdentifierValues());
+                                        string bdcIdentifier = EntityInstanceIdEncoder.EncodeEntityInstanceId(foundInstance.GetIdentity().GetIdentifierValues());
                                         this.AddMatchedResultBCSRecordToXmlDocument(xmlDoc, packageNode, displayValue, bdcIdentifier, "one", filterNameUsedToFindMatch);
                                     }
                                 }
@@ -1522,7 +1522,7 @@ namespace FileToWSS
                                     {
                                         foundMatch = true;
                                         string displayValue = foundInstance[bdcFieldNameNode.InnerText].ToString();
-                                        string bdcIdentifier = EntityInstanceIdEncoder.EncodeEntityInstanceId((object[])foundInstance.GetIdentity().GetIdentifierValues());
+                                        string bdcIdentifier = EntityInstanceIdEncoder.EncodeEntityInstanceId(foundInstance.GetIdentity().GetIdentifierValues());
                                         this.AddMatchedResultBCSRecordToXmlDocument(xmlDoc, packageNode, displayValue, bdcIdentifier, "one", filterNameUsedToFindMatch);
                                     }
                                 }
@@ -1632,8 +1632,8 @@ namespace FileToWSS
                             if (foundInstance != null)
                             {
                                 // already found by another filter - ensure its the same match in all instances
-                                string previousMatchIdInstance = EntityInstanceIdEncoder.EncodeEntityInstanceId((object[])foundInstance.GetIdentity().GetIdentifierValues());
-                                string currentIdInstance = EntityInstanceIdEncoder.EncodeEntityInstanceId((object[])matchingInstance.GetIdentity().GetIdentifierValues());
+                                string previousMatchIdInstance = EntityInstanceIdEncoder.EncodeEntityInstanceId(foundInstance.GetIdentity().GetIdentifierValues());
+                                string currentIdInstance = EntityInstanceIdEncoder.EncodeEntityInstanceId(matchingInstance.GetIdentity().GetIdentifierValues());
                                 if (previousMatchIdInstance != currentIdInstance)
                                 {
                                     foundUsingFilterName = validFilter;

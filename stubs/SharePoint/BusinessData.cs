@@ -155,11 +155,11 @@ namespace Microsoft.SharePoint.BusinessData.SharedService
         /// </summary>
         public IEntityInstance FindSpecific(Identity id, ILobSystemInstance lobSystemInstance)
         {
-            object[] wanted = (object[])id.GetIdentifierValues();
+            object[] wanted = id.GetIdentifierValues();
             foreach (XElement row in this.element.Elements("Row"))
             {
                 EntityInstance instance = new EntityInstance(this, row);
-                if (((object[])instance.GetIdentity().GetIdentifierValues()).SequenceEqual(wanted))
+                if (instance.GetIdentity().GetIdentifierValues().SequenceEqual(wanted))
                 {
                     return instance;
                 }

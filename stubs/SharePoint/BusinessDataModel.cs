@@ -196,7 +196,7 @@ namespace Microsoft.BusinessData.Runtime
             this.identifierValues = identifierValues;
         }
 
-        public object GetIdentifierValues()
+        public object[] GetIdentifierValues()
         {
             return this.identifierValues;
         }
