@@ -185,7 +185,7 @@ namespace CustomActions
         public void ModifyFiles(String spsPath, String filename, string ext, String repPath)
         {
             StreamReader textReader = null, textReaderRep = null;
-            StreamWriter w1 = null;
+            StreamWriter textWriter = null;
             try
             {
                 // replacement.txt is opened before anything is changed, so a missing one leaves
@@ -196,7 +196,7 @@ namespace CustomActions
                 System.IO.File.Copy(spsPath + filename + ext, spsPath + filename + "_backup" + ext);
                 System.IO.File.Delete(spsPath + filename + ext);
 
-                w1 = System.IO.File.CreateText(spsPath + filename + ext);
+                textWriter = System.IO.File.CreateText(spsPath + filename + ext);
 
                 String lineRep = textReaderRep.ReadLine();
                 String replacementString = String.Empty;
@@ -215,17 +215,17 @@ namespace CustomActions
                 while (line != null)
                 {
                     // Only a line that is the tag alone, with no spaces around it, matches.
-                    if (line.Substring(0) == "</discovery>")
+                    if (line == "</discovery>")
                     {
                         line = line.Replace("</discovery>", replacementString);
                     }
 
-                    w1.WriteLine(line);
+                    textWriter.WriteLine(line);
                     line = textReader.ReadLine();
                 }
                 textReader.Close();
                 textReaderRep.Close();
-                w1.Close();
+                textWriter.Close();
             }
             catch (Exception ex)
             {
@@ -236,7 +236,7 @@ namespace CustomActions
                 // Closes what an error left open, so spdisco.aspx is not kept locked.
                 textReader?.Close();
                 textReaderRep?.Close();
-                w1?.Close();
+                textWriter?.Close();
             }
         }
         
