@@ -579,12 +579,12 @@ namespace FileToWSS
                                 parentFolder = web.GetFolder(columnValue);
                             }
 
-                            System.Collections.Hashtable shp = new System.Collections.Hashtable();
+                            System.Collections.Hashtable documentSetProperties = new System.Collections.Hashtable();
 
                             // The document set is created in its final content type. The item is
                             // then re-read from the list, so the metadata and SystemUpdate below
                             // act on a current copy.
-                            DocumentSet documentSet = DocumentSet.Create(parentFolder, itemName, contentTypeId, shp, true);
+                            DocumentSet documentSet = DocumentSet.Create(parentFolder, itemName, contentTypeId, documentSetProperties, true);
 
                             listItem = tempList.GetItemById(documentSet.Item.ID);
                         }
@@ -1114,11 +1114,11 @@ namespace FileToWSS
 
                         IIdentifierCollection tempIdentifierCollection = entity.GetIdentifiers();
                         string[] identifierFieldNames = new string[tempIdentifierCollection.Count];
-                        int account = 0;
+                        int identifierIndex = 0;
                         foreach (IIdentifier eachIdentifier in tempIdentifierCollection)
                         {
-                            identifierFieldNames[account] = eachIdentifier.Name;
-                            account++;
+                            identifierFieldNames[identifierIndex] = eachIdentifier.Name;
+                            identifierIndex++;
                         }
 
                         // If several finder instances claim to be the default, the last one
@@ -1585,15 +1585,15 @@ namespace FileToWSS
                         switch (filter.FilterDescriptor.Type)
                         {
                             case (FilterType.Comparison):
-                                ComparisonFilter datesFilter = (ComparisonFilter)filter;
-                                Type myType = datesFilter.GetValueType();
+                                ComparisonFilter comparisonFilter = (ComparisonFilter)filter;
+                                Type myType = comparisonFilter.GetValueType();
                                 object value = this.ConvertStringValueToRequiredBCSType(myType, searchString);
                                 // If the search text cannot be converted to a comparison filter's
                                 // type, the filter value is left unset, and the query then runs
                                 // with that filter's default value.
                                 if (value != null)
                                 {
-                                    datesFilter.Value = value;
+                                    comparisonFilter.Value = value;
                                 }
                                 break;
                             case (FilterType.Wildcard):
@@ -1807,48 +1807,48 @@ namespace FileToWSS
 
                         XmlNode node = null;
                         XmlNode childNode = null;
-                        XmlNode grandgrandChildNode = null;
+                        XmlNode grandChildNode = null;
                         XmlNode childNode2 = null;
                         XmlNode grandChildNode2 = null;
 
                         foreach (Term existingTerm in terms)
                         {
                             node = xmlDoc.CreateElement("T");
-                            XmlAttribute newAttribute = xmlDoc.CreateAttribute("a9");
-                            newAttribute.Value = existingTerm.Id.ToString();
-                            node.Attributes.Append(newAttribute);
+                            XmlAttribute idAttribute = xmlDoc.CreateAttribute("a9");
+                            idAttribute.Value = existingTerm.Id.ToString();
+                            node.Attributes.Append(idAttribute);
 
                             packageNode.AppendChild(node);
 
                             childNode = xmlDoc.CreateElement("LS");
                             node.AppendChild(childNode);
-                            grandgrandChildNode = xmlDoc.CreateElement("TL");
+                            grandChildNode = xmlDoc.CreateElement("TL");
 
-                            XmlAttribute newAttribute4 = xmlDoc.CreateAttribute("a32");
-                            newAttribute4.Value = existingTerm.Name;
-                            grandgrandChildNode.Attributes.Append(newAttribute4);
+                            XmlAttribute labelAttribute = xmlDoc.CreateAttribute("a32");
+                            labelAttribute.Value = existingTerm.Name;
+                            grandChildNode.Attributes.Append(labelAttribute);
 
-                            childNode.AppendChild(grandgrandChildNode);
+                            childNode.AppendChild(grandChildNode);
 
                             childNode2 = xmlDoc.CreateElement("TMS");
                             node.AppendChild(childNode2);
                             grandChildNode2 = xmlDoc.CreateElement("TM");
 
-                            XmlAttribute newAttribute5 = xmlDoc.CreateAttribute("a12");
-                            newAttribute5.Value = existingTerm.TermSet.Name;
-                            XmlAttribute newAttribute6 = xmlDoc.CreateAttribute("a40");
+                            XmlAttribute termSetAttribute = xmlDoc.CreateAttribute("a12");
+                            termSetAttribute.Value = existingTerm.TermSet.Name;
+                            XmlAttribute pathAttribute = xmlDoc.CreateAttribute("a40");
                             string tempResult = existingTerm.GetPath(currentLCID);
                             if (tempResult.LastIndexOf(";") != -1)
                             {
-                                newAttribute6.Value = tempResult.Substring(0, tempResult.LastIndexOf(";"));
+                                pathAttribute.Value = tempResult.Substring(0, tempResult.LastIndexOf(";"));
                             }
                             else
                             {
-                                newAttribute6.Value = tempResult;
+                                pathAttribute.Value = tempResult;
                             }
 
-                            grandChildNode2.Attributes.Append(newAttribute5);
-                            grandChildNode2.Attributes.Append(newAttribute6);
+                            grandChildNode2.Attributes.Append(termSetAttribute);
+                            grandChildNode2.Attributes.Append(pathAttribute);
 
                             childNode2.AppendChild(grandChildNode2);
                         }
